@@ -125,7 +125,7 @@ public class AnimationController : MonoBehaviour
             Line computedLine = AnimationLinesController.Instance.LineData.lines[i];
             if (computedLine.customPath.Count < 2) continue;
             Vector3 newPoint;
-            if (AnimationPoints.Instance.IsCustomPaths)
+            if (AnimationPointsPanel.Instance.IsCustomPaths)
             {
                 // Precondition: magnitudeMap was built by CalculateCustomPath for the current line
                 // list, index for index.

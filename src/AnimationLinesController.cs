@@ -187,7 +187,7 @@ public class AnimationLinesController : MonoBehaviour
 
         if (SelectionToolPanel.Instance.IsSelectionToolActive) return;
 
-        if (AnimationPoints.Instance.AnimationPointsActive && ((AnimationPoints.Instance.AddPointsToggle.isOn && PD.button == PointerEventData.InputButton.Left) || (AnimationPoints.Instance.DeletePointsToggle.isOn && PD.button == PointerEventData.InputButton.Right)))
+        if (AnimationPointsPanel.Instance.AnimationPointsActive && ((AnimationPointsPanel.Instance.AddPointsToggle.isOn && PD.button == PointerEventData.InputButton.Left) || (AnimationPointsPanel.Instance.DeletePointsToggle.isOn && PD.button == PointerEventData.InputButton.Right)))
         {
             Vector3 uv = VectorHelper.GetUV(Input.mousePosition);
             float ucValue = Mathf.Clamp(uv.x, _pointCoef, 1.0f - _pointCoef);
@@ -210,7 +210,7 @@ public class AnimationLinesController : MonoBehaviour
     }
     public void OnPointerUp(BaseEventData eventData)
     {
-        if (AnimationPoints.Instance != null && AnimationPoints.Instance.AnimationPointsActive)
+        if (AnimationPointsPanel.Instance != null && AnimationPointsPanel.Instance.AnimationPointsActive)
         {
             // Save first so the redo state includes this line.
             SaveLines();
@@ -234,7 +234,7 @@ public class AnimationLinesController : MonoBehaviour
     }
     public void OnDrag(BaseEventData eventData)
     {
-        if (!ProjectManager.Instance.Data.animationPointsData.clickAndDrag || disableDrag || !AnimationPoints.Instance.AnimationPointsActive)
+        if (!ProjectManager.Instance.Data.animationPointsData.clickAndDrag || disableDrag || !AnimationPointsPanel.Instance.AnimationPointsActive)
             return;
 
         if (SelectionToolPanel.Instance.IsSelectionToolActive) return;
@@ -242,7 +242,7 @@ public class AnimationLinesController : MonoBehaviour
         endPoint = VectorHelper.GetUV(eventData.currentInputModule.input.mousePosition);
 
         // Each drag step saves. The ID check in SaveLines adds the line only on the first step.
-        if (lineController != null && AnimationPoints.Instance.IsCustomPaths)
+        if (lineController != null && AnimationPointsPanel.Instance.IsCustomPaths)
         {
             DrawCustomLine(endPoint);
             SaveLines();

@@ -29,6 +29,7 @@ public class AnimationPointsPanel : MonoBehaviour
     public Toggle AddPointsToggle => addPointsToggle;
     public Toggle DeletePointsToggle => deletePointsToggle;
     public bool IsCustomPaths => customPathsToggle.isOn;
+    public bool AnimationPointsActive => gameObject.activeSelf;
 
     /// <summary>
     /// Instance is set before hiding. Because the object is inactive, Unity defers Start and its UI
@@ -112,6 +113,7 @@ public class AnimationPointsPanel : MonoBehaviour
     public void OnClickAndDragHandler()
     {
         TextHelper.ChangeTextAndColor(clickAndDragLabel, clickAndDragToggle);
+        ProjectManager.Instance.Data.animationPointsData.clickAndDrag = clickAndDragToggle.isOn;
     }
     void ClickAndDragUndo()
     {

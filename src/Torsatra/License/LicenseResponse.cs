@@ -19,6 +19,7 @@ namespace Torsatra.License
 
         public string LicenseKey { get; private set; }
 
+        [JsonApiAttribute("code", StringComparison.Ordinal)]
         public LicenseResponseStatus Code { get; private set; }
 
         [JsonApiAttribute("message", StringComparison.Ordinal)]

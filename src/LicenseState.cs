@@ -1,0 +1,5 @@
+public enum LicenseState
+{
+    NO_LICENCE,
+    ACTIVATE
+}

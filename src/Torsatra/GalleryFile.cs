@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Torsatra
+{
+    public class GalleryFile
+    {
+        public string projectName;
+        public Texture2D projectTexture;
+        public string texturePath;
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Torsatra.Pixabay
+{
+    public interface ICellContextOption
+    {
+        void Set(string optionName, Action callback);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Torsatra.Pixabay
+{
+    public interface IDownloadData
+    {
+        string Name { get; }
+        int Width { get; }
+        int Height { get; }
+        string Url { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Torsatra.UI
+{
+    public interface IDialogWindowConstructor
+    {
+        IDialogWindowConstructor SetTitle(string text);
+        IDialogWindowConstructor SetMessage(string text);
+        IDisposable Show();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Torsatra.UI
+{
+    public interface IOneDialogButtonDialogMessageBuilder : IDialogWindowConstructor
+    {
+        IOneDialogButtonDialogMessageBuilder SetButtonData(string name, Action action);
+    }
+}
