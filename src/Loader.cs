@@ -15,4 +15,9 @@ public class Loader : MonoBehaviour
     {
         SceneManager.LoadScene(sceneName);
     }
+
+    private void OnDestroy()
+    {
+        instance = null;
+    }
 }

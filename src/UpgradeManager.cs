@@ -8,9 +8,6 @@ public class UpgradeManager : MonoBehaviour
     public void CheckVerison()
     {
         PlayerPrefs.SetString("Version", Application.version);
-        if (onUpgradeComplete != null)
-        {
-            onUpgradeComplete();
-        }
+        onUpgradeComplete?.Invoke();
     }
 }
