@@ -157,11 +157,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public int GetSiblingIndex()
-        {
-            return parentValue == null ? 0 : parentValue.children.IndexOf(this);
-        }
-
         public void SetAsLastSibling()
         {
             if (parentValue != null)

@@ -23,7 +23,6 @@ namespace UnityEngine
         private static string pendingScene;
         internal static int suspended;
         internal static bool BuildingAsset;
-        internal static string activeScene = string.Empty;
 
         internal static IEnumerable<GameObject> SceneObjects => sceneObjects.ToList();
 
@@ -42,7 +41,6 @@ namespace UnityEngine
             stepping = true;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            Time.frameCount = frame;
             foreach (var behaviour in behaviours.ToList())
             {
                 if (!behaviour.isDestroyed && behaviour.awoken && !behaviour.started && behaviour.isActiveAndEnabled)
@@ -428,7 +426,6 @@ namespace UnityEngine
                 DestroyNow(go);
             }
             ProcessDestroys();
-            activeScene = sceneName;
             SceneManager.RaiseSceneLoaded(new Scene(sceneName));
         }
     }
@@ -438,8 +435,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
 
         public static float time { get; internal set; }
-
-        public static int frameCount { get; internal set; }
 
         public static int captureFramerate { get; set; }
     }

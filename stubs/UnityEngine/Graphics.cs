@@ -8,8 +8,7 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        ARGB32 = 5,
-        RGBA32 = 4
+        ARGB32 = 5
     }
 
     public enum TextureWrapMode
@@ -20,7 +19,6 @@ namespace UnityEngine
 
     public enum FilterMode
     {
-        Point,
         Bilinear,
         Trilinear
     }
@@ -32,7 +30,6 @@ namespace UnityEngine
 
     public enum RenderTextureReadWrite
     {
-        Default,
         Linear
     }
 
@@ -72,7 +69,7 @@ namespace UnityEngine
             Array.Copy(colors, pixels, pixels.Length);
         }
 
-        public Color GetPixel(int x, int y) =>
+        private Color GetPixel(int x, int y) =>
             pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
 
         public Color GetPixelBilinear(float u, float v)
@@ -163,7 +160,6 @@ namespace UnityEngine
             set => vertexArray = value == null ? new Vector3[0] : (Vector3[])value.Clone();
         }
 
-        public int vertexCount => vertexArray.Length;
     }
 
     public class Font : Object

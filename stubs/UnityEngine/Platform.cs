@@ -11,15 +11,12 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Return = 13,
-        Escape = 27,
         N = 110
     }
 
     public enum CursorMode
     {
-        Auto,
-        ForceSoftware
+        Auto
     }
 
     /// <summary>
@@ -33,23 +30,14 @@ namespace UnityEngine
 
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
 
         public static void SetString(string key, string value) => Set(key, value ?? string.Empty);
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
 
         public static bool HasKey(string key)
         {
             Load();
             return values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Load();
-            values.Remove(key);
-            Write();
         }
 
         public static void DeleteAll()
@@ -106,7 +94,6 @@ namespace UnityEngine
                         values[entry.Name] = section.Name switch
                         {
                             "ints" => entry.Value.GetInt32(),
-                            "floats" => entry.Value.GetSingle(),
                             _ => entry.Value.GetString()
                         };
                     }
@@ -122,12 +109,11 @@ namespace UnityEngine
             var sections = new Dictionary<string, Dictionary<string, object>>
             {
                 ["ints"] = new Dictionary<string, object>(),
-                ["floats"] = new Dictionary<string, object>(),
                 ["strings"] = new Dictionary<string, object>()
             };
             foreach (var pair in values)
             {
-                string section = pair.Value is int ? "ints" : pair.Value is float ? "floats" : "strings";
+                string section = pair.Value is int ? "ints" : "strings";
                 sections[section][pair.Key] = pair.Value;
             }
 
@@ -140,7 +126,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
-        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);

@@ -69,8 +69,6 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         [SerializeField] private Vector3[] positions = new Vector3[2];
-        [SerializeField] private Color startColorValue = Color.white;
-        [SerializeField] private Color endColorValue = Color.white;
 
         public int positionCount
         {
@@ -81,18 +79,6 @@ namespace UnityEngine
                 Array.Copy(positions, resized, Math.Min(positions.Length, resized.Length));
                 positions = resized;
             }
-        }
-
-        public Color startColor
-        {
-            get => startColorValue;
-            set => startColorValue = value;
-        }
-
-        public Color endColor
-        {
-            get => endColorValue;
-            set => endColorValue = value;
         }
 
         public void SetPosition(int index, Vector3 position)

@@ -146,8 +146,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public struct Scene
@@ -170,11 +169,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName)
         {
             EngineLoop.RequestScene(sceneName);
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene(EngineLoop.activeScene);
         }
 
         internal static void RaiseSceneLoaded(Scene scene)

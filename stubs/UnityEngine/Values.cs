@@ -16,15 +16,12 @@ namespace UnityEngine
         }
 
         public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
 
         public float magnitude => MathF.Sqrt(x * x + y * y);
 
-        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
@@ -55,16 +52,13 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
 
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
 
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
@@ -100,11 +94,8 @@ namespace UnityEngine
         }
 
         public static Color white => new Color(1f, 1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f, 1f);
         public static Color red => new Color(1f, 0f, 0f, 1f);
-        public static Color yellow => new Color(1f, 0.92f, 0.016f, 1f);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
 
         public static implicit operator Color32(Color c) =>
             new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
@@ -146,11 +137,6 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size)
-            : this(position.x, position.y, size.x, size.y)
-        {
-        }
-
         public float xMin => x;
         public float yMin => y;
         public float xMax => x + width;
@@ -187,9 +173,7 @@ namespace UnityEngine
         public static float Pow(float f, float p) => MathF.Pow(f, p);
         public static float Round(float f) => MathF.Round(f, MidpointRounding.ToEven);
         public static int RoundToInt(float f) => (int)Round(f);
-        public static int FloorToInt(float f) => (int)MathF.Floor(f);
         public static float Abs(float f) => MathF.Abs(f);
-        public static int Abs(int value) => Math.Abs(value);
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
@@ -205,7 +189,6 @@ namespace UnityEngine
 
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
 
-        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 
         public static float PingPong(float t, float length)
         {
@@ -214,7 +197,5 @@ namespace UnityEngine
             return length - MathF.Abs(repeated - length);
         }
 
-        public static bool Approximately(float a, float b) =>
-            MathF.Abs(b - a) < MathF.Max(1e-6f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), float.Epsilon * 8f);
     }
 }
