@@ -83,7 +83,8 @@ namespace Example
         private static void Apply(string input)
         {
             var words = input.Split(' ', 3);
-            var target = words.Length > 1 ? Find(words.Length > 2 && words[0] == "type" ? words[1] : input.Substring(words[0].Length).Trim()) : null;
+            var name = words[0] == "type" ? words.ElementAtOrDefault(1) : input.Substring(words[0].Length).Trim();
+            var target = string.IsNullOrEmpty(name) ? null : Find(name);
             if (words[0] == "click" && target?.GetComponent<IPointerClickHandler>() is IPointerClickHandler clickable)
             {
                 clickable.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
@@ -131,12 +132,16 @@ namespace Example
             {
                 foreach (Transform window in canvas.transform)
                 {
+                    if (!window.gameObject.activeSelf)
+                    {
+                        continue;
+                    }
                     var body = new StringBuilder();
                     foreach (var item in Descendants(window).Prepend(window))
                     {
                         Describe(item, body);
                     }
-                    if (window.gameObject.activeSelf && body.Length > 0)
+                    if (body.Length > 0)
                     {
                         screen.Append('[').Append(window.gameObject.name).AppendLine("]").Append(body);
                     }

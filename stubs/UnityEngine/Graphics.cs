@@ -159,7 +159,6 @@ namespace UnityEngine
             get => (Vector3[])vertexArray.Clone();
             set => vertexArray = value == null ? new Vector3[0] : (Vector3[])value.Clone();
         }
-
     }
 
     public class Font : Object
