@@ -140,9 +140,9 @@ public class AnimationController : MonoBehaviour
                 else
                     newPoint = VectorHelper.ConvertVector(VectorHelper.GetPosition(computedLine.StartPosition), this.transform);
 
-                // Walks the path from its end for reverse playback and for the second half of
-                // forward ping-pong (mode 1).
-                if (AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation || (AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && pathProgress >= MagnitudeMap[MagnitudeMap.Count - 1] * 0.5f || (AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && pathProgress <= MagnitudeMap[MagnitudeMap.Count - 1] * 0.5f)))
+                // Walks the path from its end for reverse playback that is not ping-pong, for the
+                // second half of forward ping-pong (mode 1) and for the first half of reverse ping-pong.
+                if (AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && AnimationProperties.Instance.AnimationPropertiesData.mode != 1 || (!AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && pathProgress >= MagnitudeMap[MagnitudeMap.Count - 1] * 0.5f || (AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && pathProgress <= MagnitudeMap[MagnitudeMap.Count - 1] * 0.5f)))
                 {
                     // Forward ping-pong second half: shift to start at 0, then double. With length
                     // 200, progress 150 becomes 50, then 100 back from the end.

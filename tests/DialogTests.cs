@@ -100,8 +100,11 @@ public class DialogTests : EngineTest
         Assert.Equal("key", field.text);
         field.text = "edited key";
         Popups.Click(window, "FirstButton");
-        Frames(1);
         Assert.Equal("edited key", ran);
+        ran = null;
+        Popups.Click(window, "FirstButton");
+        Frames(1);
+        Assert.Null(ran);
         Assert.True(window == null);
 
         Builder("pixabay").Show();

@@ -181,6 +181,7 @@ public class WorkingRegionTests : EngineTest
     [InlineData(true, 1, false, false, 0.5f, 0f, 0f, -1.25f)]
     [InlineData(true, 1, false, false, 1.25f, 1.25f, 0f, 0.625f)]
     [InlineData(true, 0, true, false, 0.5f, 1.25f, 0f, 0.625f)]
+    [InlineData(true, 1, true, false, 1.5f, 0f, 0f, -1.25f)]
     [InlineData(false, 0, false, false, 0.5f, -1.25f, -1.875f, -1.25f)]
     [InlineData(false, 1, false, false, 1.5f, 0f, -1.25f, 0f)]
     [InlineData(false, 0, true, false, 0.5f, 1.25f, -0.625f, 1.25f)]

@@ -22,6 +22,7 @@ namespace Torsatra.Pixabay
         {
             OnDefineButtonClickDelegate?.Invoke(apiKeyInputField.text);
             Dispose();
+            OnDefineButtonClickDelegate = null;
         }
     }
 }
