@@ -347,6 +347,8 @@ public class LayersController : MonoBehaviour
             highlightMaskTexture.Apply();
             highlightMask.material.mainTexture = highlightMaskTexture;
             
+            Destroy(mainCamera.targetTexture);
+            Destroy(renderCamera.targetTexture);
             mainCamera.targetTexture = new RenderTexture(textureWidth, textureHeight, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear);
             renderCamera.targetTexture = new RenderTexture(textureWidth, textureHeight, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear);
             previewImage.texture = renderCamera.targetTexture;
@@ -357,6 +359,8 @@ public class LayersController : MonoBehaviour
             if( cropMasking == null ) { cropMasking = FindObjectOfType<CropMasking>(); }
             cropMasking.SetMaskTexture( textureWidth, textureHeight );
 
+            Destroy(RenderManager.Instance.FirstFrameTexture);
+            Destroy(RenderManager.Instance.BlendTexture);
             RenderManager.Instance.FirstFrameTexture = new RenderTexture(textureWidth, textureHeight, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear);
             RenderManager.Instance.BlendTexture = new RenderTexture(textureWidth, textureHeight, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear);
         }
@@ -398,6 +402,8 @@ public class LayersController : MonoBehaviour
         Destroy(backgroundLinesTexture);
         Destroy(foregroundLinesTexture);
         Destroy(highlightMaskTexture);
+        Destroy(mainCamera.targetTexture);
+        Destroy(renderCamera.targetTexture);
 
         originTextureTransform.material.mainTexture = null;
         bgTransform.material.mainTexture = null;

@@ -13,6 +13,8 @@ public class RenderManager : MonoBehaviour
 
     private void OnDestroy()
     {
+        Destroy(FirstFrameTexture);
+        Destroy(BlendTexture);
         Instance = null;
     }
 }

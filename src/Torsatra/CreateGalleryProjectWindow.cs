@@ -159,6 +159,7 @@ namespace Torsatra
             var isTextureLoadingSuccess = texture.LoadImage(rawData);
             if (!isTextureLoadingSuccess)
             {
+                Destroy(texture);
                 texture = null;
                 errorMessage.text = "Image can't be loaded";
             }
@@ -174,11 +175,13 @@ namespace Torsatra
                 else if (width == ERROR_TEXTURE_SIZE && height == ERROR_TEXTURE_SIZE)
                 {
                     errorMessage.text = "Incorrect file type";
+                    Destroy(texture);
                     return null;
                 }
                 else if (width < MIN_TEXTURE_SIZE || height < MIN_TEXTURE_SIZE)
                 {
                     errorMessage.text = "Your image should be at least 128x128 px";
+                    Destroy(texture);
                     return null;
                 }
 
