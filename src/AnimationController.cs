@@ -83,7 +83,7 @@ public class AnimationController : MonoBehaviour
             if (NeedToShowMask) LayersPanel.Instance.MaskLayerToggle.isOn = true;
             if (NeedToShowLines) LayersPanel.Instance.LinesLayerToggle.isOn = true;
             LayersPanel.Instance.ImageLayerToggle.isOn = NeedToShowImage;
-            Application.targetFrameRate = 12;
+            Application.targetFrameRate = Initializer.DEFAULT_FRAME_RATE;
             // Only alpha returns to fully opaque; r, g and b are kept.
             material.color = new Color(material.color.r, material.color.g, material.color.b, 1);
             LayersController.Instance.OriginGameObject.SetActive(LayersPanel.Instance.ImageLayerToggle.isOn);
@@ -129,11 +129,11 @@ public class AnimationController : MonoBehaviour
             {
                 // Precondition: magnitudeMap was built by CalculateCustomPath for the current line
                 // list, index for index.
-                List<float> MagnitudeMap = magnitudeMap[i];
+                List<float> lineMagnitudeMap = magnitudeMap[i];
                 // Distance travelled along the path. For example, seconds 4, elapsed 1 and total
                 // length 200 give 50.
-                float pathProgress = elapsedTime / AnimationProperties.Instance.AnimationPropertiesData.seconds * MagnitudeMap[MagnitudeMap.Count - 1];
-                int lastInd = MagnitudeMap.Count - 1;
+                float pathProgress = elapsedTime / AnimationProperties.Instance.AnimationPropertiesData.seconds * lineMagnitudeMap[lineMagnitudeMap.Count - 1];
+                int lastInd = lineMagnitudeMap.Count - 1;
                 // Fallback used when no segment below matches the progress.
                 if (AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
                     newPoint = VectorHelper.ConvertVector(VectorHelper.GetPosition(computedLine.EndPosition), this.transform);
@@ -142,56 +142,56 @@ public class AnimationController : MonoBehaviour
 
                 // Walks the path from its end for reverse playback that is not ping-pong, for the
                 // second half of forward ping-pong (mode 1) and for the first half of reverse ping-pong.
-                if (AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && AnimationProperties.Instance.AnimationPropertiesData.mode != 1 || (!AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && pathProgress >= MagnitudeMap[MagnitudeMap.Count - 1] * 0.5f || (AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && pathProgress <= MagnitudeMap[MagnitudeMap.Count - 1] * 0.5f)))
+                if (AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && AnimationProperties.Instance.AnimationPropertiesData.mode != 1 || (!AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && pathProgress >= lineMagnitudeMap[lineMagnitudeMap.Count - 1] * Constants.HALF_OF_ANIMATION_PATH || (AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && pathProgress <= lineMagnitudeMap[lineMagnitudeMap.Count - 1] * Constants.HALF_OF_ANIMATION_PATH)))
                 {
                     // Forward ping-pong second half: shift to start at 0, then double. With length
                     // 200, progress 150 becomes 50, then 100 back from the end.
                     if (AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && !AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
-                        pathProgress -= MagnitudeMap[MagnitudeMap.Count - 1] * 0.5f;
+                        pathProgress -= lineMagnitudeMap[lineMagnitudeMap.Count - 1] * Constants.HALF_OF_ANIMATION_PATH;
                     pathProgress *= AnimationProperties.Instance.AnimationPropertiesData.mode == 1 ? 2 : 1;
-                    // x is the remaining distance from point j+1 to the last point. j = -1 stands
-                    // for point 0, where x is the whole length.
+                    // remainingMagnitude is the distance from point j+1 to the last point. j = -1
+                    // stands for point 0, where it is the whole length.
                     for (int j = lastInd - 1; j >= -1; j--)
                     {
-                        float x = MagnitudeMap[lastInd] - ((j == -1) ? 0 : MagnitudeMap[j]);
-                        if (x >= pathProgress)
+                        float remainingMagnitude = lineMagnitudeMap[lastInd] - ((j == -1) ? 0 : lineMagnitudeMap[j]);
+                        if (remainingMagnitude >= pathProgress)
                         {
-                            float magnitudeBetweenPoints = MagnitudeMap[j + 1] - ((j == -1) ? 0 : MagnitudeMap[j]);
-                            float currentMagnitudeLength = pathProgress - x + magnitudeBetweenPoints;
+                            float magnitudeBetweenPoints = lineMagnitudeMap[j + 1] - ((j == -1) ? 0 : lineMagnitudeMap[j]);
+                            float currentMagnitudeLength = pathProgress - remainingMagnitude + magnitudeBetweenPoints;
                             float newPointProgressBetweenPoints = currentMagnitudeLength / magnitudeBetweenPoints;
                             // Interpolates from the later point toward the earlier one.
                             Vector2 pointA = AnimationLinesController.Instance.LineData.lines[i].customPath[j + 2];
                             Vector2 pointB = AnimationLinesController.Instance.LineData.lines[i].customPath[j + 1];
                             Vector2 convertedToCanvasSpacePoint = VectorHelper.ConvertVector(VectorHelper.GetPosition(pointA), this.transform);
                             Vector2 convertedToCanvasSpacePointNext = VectorHelper.ConvertVector(VectorHelper.GetPosition(pointB), this.transform);
-                            Vector2 someMagnitude = (convertedToCanvasSpacePointNext - convertedToCanvasSpacePoint);
-                            newPoint = new Vector3(convertedToCanvasSpacePoint.x + someMagnitude.x * newPointProgressBetweenPoints, convertedToCanvasSpacePoint.y + someMagnitude.y * newPointProgressBetweenPoints, Constants.VECTOR_Z_ZERO);
+                            Vector2 segment = (convertedToCanvasSpacePointNext - convertedToCanvasSpacePoint);
+                            newPoint = new Vector3(convertedToCanvasSpacePoint.x + segment.x * newPointProgressBetweenPoints, convertedToCanvasSpacePoint.y + segment.y * newPointProgressBetweenPoints, Constants.VECTOR_Z_ZERO);
                             break;
                         }
                     }
                 }
                 else
                 {
-                    if (AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation) pathProgress -= MagnitudeMap[MagnitudeMap.Count - 1] * 0.5f;
+                    if (AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation) pathProgress -= lineMagnitudeMap[lineMagnitudeMap.Count - 1] * Constants.HALF_OF_ANIMATION_PATH;
                     pathProgress *= AnimationProperties.Instance.AnimationPropertiesData.mode == 1 ? 2 : 1;
                     // Entry j is the distance from point 0 to point j+1. The first entry greater
                     // than the progress picks segment j to j+1. With a map of [30, 80] and
                     // progress 50, j is 1 and the fraction is (50 - 30) / 50 = 0.4. Progress
                     // exactly equal to the total matches nothing and keeps the fallback.
-                    for (int j = 0; j < MagnitudeMap.Count; j++)
+                    for (int j = 0; j < lineMagnitudeMap.Count; j++)
                     {
-                        float someOutA = MagnitudeMap[j];
-                        if (someOutA > pathProgress)
+                        float magnitudeToNextPoint = lineMagnitudeMap[j];
+                        if (magnitudeToNextPoint > pathProgress)
                         {
-                            float magnitudeBetweenPoints = MagnitudeMap[j] - ((j == 0) ? 0 : MagnitudeMap[j - 1]);
-                            float currentMagnitudeLength = pathProgress - someOutA + magnitudeBetweenPoints;
+                            float magnitudeBetweenPoints = lineMagnitudeMap[j] - ((j == 0) ? 0 : lineMagnitudeMap[j - 1]);
+                            float currentMagnitudeLength = pathProgress - magnitudeToNextPoint + magnitudeBetweenPoints;
                             float newPointProgressBetweenPoints = currentMagnitudeLength / magnitudeBetweenPoints;
                             Vector2 pointA = AnimationLinesController.Instance.LineData.lines[i].customPath[j];
                             Vector2 pointB = AnimationLinesController.Instance.LineData.lines[i].customPath[j + 1];
                             Vector2 convertedToCanvasSpacePoint = VectorHelper.ConvertVector(VectorHelper.GetPosition(pointA), this.transform);
                             Vector2 convertedToCanvasSpacePointNext = VectorHelper.ConvertVector(VectorHelper.GetPosition(pointB), this.transform);
-                            Vector2 someMagnitude = (convertedToCanvasSpacePointNext - convertedToCanvasSpacePoint);
-                            newPoint = new Vector3(convertedToCanvasSpacePoint.x + someMagnitude.x * newPointProgressBetweenPoints, convertedToCanvasSpacePoint.y + someMagnitude.y * newPointProgressBetweenPoints, Constants.VECTOR_Z_ZERO);
+                            Vector2 segment = (convertedToCanvasSpacePointNext - convertedToCanvasSpacePoint);
+                            newPoint = new Vector3(convertedToCanvasSpacePoint.x + segment.x * newPointProgressBetweenPoints, convertedToCanvasSpacePoint.y + segment.y * newPointProgressBetweenPoints, Constants.VECTOR_Z_ZERO);
                             break;
                         }
                     }
@@ -203,7 +203,7 @@ public class AnimationController : MonoBehaviour
             {
                 // Line is a class, so from and to are written into the stored line itself, every
                 // frame.
-                if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
+                if (AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
                 {
                     computedLine.from = VectorHelper.ConvertVector(VectorHelper.GetPosition(computedLine.EndPosition), this.transform);
                     computedLine.to = VectorHelper.ConvertVector(VectorHelper.GetPosition(computedLine.StartPosition), this.transform);
@@ -242,8 +242,8 @@ public class AnimationController : MonoBehaviour
     /// </summary>
     internal float Easing(float value)
     {
-        value = (float)(value % AnimationProperties.Instance.AnimationPropertiesData.seconds);
-        value = (float)(value / AnimationProperties.Instance.AnimationPropertiesData.seconds);
+        value = value % AnimationProperties.Instance.AnimationPropertiesData.seconds;
+        value = value / AnimationProperties.Instance.AnimationPropertiesData.seconds;
         float easingValue = 0.0f;
         switch (AnimationProperties.Instance.AnimationPropertiesData.easing)
         {
@@ -268,8 +268,8 @@ public class AnimationController : MonoBehaviour
     /// </summary>
     public void SetSecondImage(float frameTime)
     {
-        float sTime = frameTime + AnimationProperties.Instance.AnimationPropertiesData.seconds * 0.5f;
-        GetFrameByTime(sTime);
+        float secondImageTime = frameTime + AnimationProperties.Instance.AnimationPropertiesData.seconds * Constants.HALF_OF_ANIMATION_PATH;
+        GetFrameByTime(secondImageTime);
     }
     /// <summary>
     /// Builds cumulative path lengths per line. Points (0,0), (3,4) and (3,10) give [5, 11]. A line

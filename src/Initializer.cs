@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class Initializer : MonoBehaviour {
-    private const int DEFAULT_FRAME_RATE = 12;
+    public const int DEFAULT_FRAME_RATE = 12;
     private const int DEFAULT_CAPTURE_RATE = 0;
 
     /// <summary>
