@@ -23,7 +23,7 @@ public class AnimationLinesController : MonoBehaviour
     /// Keeps placed points inside the image edges. A u of 0.001 becomes 0.005 and a u of 1.2
     /// becomes 0.995.
     /// </summary>
-    private const float _pointCoef = 0.005f;
+    private const float POINT_EDGE_MARGIN = 0.005f;
     private GameObject[] animatedPoints;
     private bool isInteractive = true;
 
@@ -183,19 +183,17 @@ public class AnimationLinesController : MonoBehaviour
         {
             return;
         }
-        PointerEventData PD = (PointerEventData)eventData;
+        PointerEventData pointerEventData = (PointerEventData)eventData;
 
         if (SelectionToolPanel.Instance.IsSelectionToolActive) return;
 
-        if (AnimationPointsPanel.Instance.AnimationPointsActive && ((AnimationPointsPanel.Instance.AddPointsToggle.isOn && PD.button == PointerEventData.InputButton.Left) || (AnimationPointsPanel.Instance.DeletePointsToggle.isOn && PD.button == PointerEventData.InputButton.Right)))
+        if (AnimationPointsPanel.Instance.AnimationPointsActive && ((AnimationPointsPanel.Instance.AddPointsToggle.isOn && pointerEventData.button == PointerEventData.InputButton.Left) || (AnimationPointsPanel.Instance.DeletePointsToggle.isOn && pointerEventData.button == PointerEventData.InputButton.Right)))
         {
             Vector3 uv = VectorHelper.GetUV(Input.mousePosition);
-            float ucValue = Mathf.Clamp(uv.x, _pointCoef, 1.0f - _pointCoef);
-            float vcValue = Mathf.Clamp(uv.y, _pointCoef, 1.0f - _pointCoef);
-            uv.x = ucValue;
-            uv.y = vcValue;
+            uv.x = Mathf.Clamp(uv.x, POINT_EDGE_MARGIN, 1.0f - POINT_EDGE_MARGIN);
+            uv.y = Mathf.Clamp(uv.y, POINT_EDGE_MARGIN, 1.0f - POINT_EDGE_MARGIN);
             startPoint = uv;
-            CreateLine(uv, uv, PD.pressEventCamera);
+            CreateLine(uv, uv, pointerEventData.pressEventCamera);
             lineController.LineRenderer.SetPosition(0, VectorHelper.GetConvertedWorldPosition(startPoint));
             lineController.LineRenderer.SetPosition(1, VectorHelper.GetConvertedWorldPosition(startPoint));
             // The snapshot is taken before the new line joins lineData, which happens on pointer
@@ -297,7 +295,7 @@ public class AnimationLinesController : MonoBehaviour
         lineController.SetPositioForStartPoint(startPosition);
         lineController.SetPositioForEndPoint(endPosition);
         ShowHideLinesAndMesh(LayersPanel.Instance.PointsLayerToggleEnabled, LayersPanel.Instance.MeshLayerToggleEnabled);
-        lineController.GetComponent<LineController>().BroadcastMessage("Interactable", isInteractive, SendMessageOptions.DontRequireReceiver);
+        lineController.BroadcastMessage("Interactable", isInteractive, SendMessageOptions.DontRequireReceiver);
     }
     /// <summary>
     /// Adds a line at most once per ID, then stores the list in project data.
@@ -384,8 +382,7 @@ public class AnimationLinesController : MonoBehaviour
     }
     public void DisableLineController()
     {
-        var points = AnimatedPoints;
-        foreach (var item in points)
+        foreach (var item in AnimatedPoints)
         {
             // Plain SendMessage: Unity logs an error if the parent has no receiver.
             item.transform.parent.SendMessage("DisableController");
@@ -393,8 +390,7 @@ public class AnimationLinesController : MonoBehaviour
     }
     public void EnableLineController()
     {
-        var points = AnimatedPoints;
-        foreach (var item in points)
+        foreach (var item in AnimatedPoints)
         {
             item.transform.parent.SendMessage("EnableController");
         }

@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class VectorHelper : MonoBehaviour {
 
-	public static Vector3 ConvertVector(Vector3 position, Transform obj)
+	public static Vector3 ConvertVector(Vector3 position, Transform space)
 	{
-		Vector3 tempPos = Camera.main.ScreenToWorldPoint(position);
-		Vector3 tempVector = obj.InverseTransformPoint(tempPos);
-		return new Vector3(tempVector.x, tempVector.y, Constants.VECTOR_Z_ZERO);
+		Vector3 worldPosition = Camera.main.ScreenToWorldPoint(position);
+		Vector3 localPosition = space.InverseTransformPoint(worldPosition);
+		return new Vector3(localPosition.x, localPosition.y, Constants.VECTOR_Z_ZERO);
 	}
 
 	public static Vector3 GetPosition(Vector3 pixelUV)
@@ -17,14 +17,13 @@ public class VectorHelper : MonoBehaviour {
 	public static Vector3 GetUV(Vector3 position)
 	{ 
 		Vector2 localCoord;
-		RectTransform rectTransform_ = AnimationLinesController.Instance.LineRendererParent;
-		Camera camera_ = AnimationLinesController.Instance.Canvas.worldCamera;
-		RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform_, position, camera_, out localCoord);
-		float x = ((localCoord.x + rectTransform_.rect.width * rectTransform_.pivot.x)/rectTransform_.rect.width);
-		float y = ((localCoord.y + rectTransform_.rect.height * rectTransform_.pivot.y)/rectTransform_.rect.height);
+		RectTransform rectTransform = AnimationLinesController.Instance.LineRendererParent;
+		Camera camera = AnimationLinesController.Instance.Canvas.worldCamera;
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, position, camera, out localCoord);
+		float x = ((localCoord.x + rectTransform.rect.width * rectTransform.pivot.x)/rectTransform.rect.width);
+		float y = ((localCoord.y + rectTransform.rect.height * rectTransform.pivot.y)/rectTransform.rect.height);
 
-		Vector3 pixelUV = new Vector3(x, y, 0f);
-		return pixelUV;
+		return new Vector3(x, y, Constants.VECTOR_Z_ZERO);
 	}
 
 	public static Vector3 GetConvertedWorldPosition(Vector3 value)
