@@ -15,9 +15,9 @@ namespace Torsatra.Pixabay
 
         private readonly List<GameObject> options = new List<GameObject>();
 
-        public void Set(IEnumerable<IDownloadData> select, Action<int> action)
+        public void Set(IEnumerable<IDownloadData> downloads, Action<int> action)
         {
-            IDownloadData[] asArray = select.ToArray();
+            IDownloadData[] asArray = downloads.ToArray();
             int i;
             for (i = 0; i < asArray.Length; i++)
             {

@@ -83,28 +83,27 @@ namespace Torsatra.UI
                 return;
             }
 
-            // Mirrors the column case using heights, vertical padding and spacing.y;
-            // maxElementsColumn holds the row count here.
+            // Mirrors the column case using heights, vertical padding and spacing.y.
             if (gridLayout.constraint == GridLayoutGroup.Constraint.FixedRowCount)
             {
-                var maxElementsColumn = 1;
+                var maxElementsRow = 1;
                 if (flexibleSpacing)
                 {
                     var targetSpace = viewportTransform.rect;
-                    maxElementsColumn += (int) ((targetSpace.height - gridElementHeight - verticalPadding) / (gridElementHeight + minSpacing));
-                    gridLayout.constraintCount = maxElementsColumn;
+                    maxElementsRow += (int) ((targetSpace.height - gridElementHeight - verticalPadding) / (gridElementHeight + minSpacing));
+                    gridLayout.constraintCount = maxElementsRow;
                     
-                    var freeSpace = targetSpace.height - gridElementHeight * maxElementsColumn - verticalPadding;
-                    var newSpacing = maxElementsColumn > 1 ? freeSpace / (maxElementsColumn - 1) : minSpacing;
+                    var freeSpace = targetSpace.height - gridElementHeight * maxElementsRow - verticalPadding;
+                    var newSpacing = maxElementsRow > 1 ? freeSpace / (maxElementsRow - 1) : minSpacing;
                     
                     gridLayout.spacing = new Vector2(gridLayout.spacing.x, newSpacing);
                     
                     return;
                 }
 
-                maxElementsColumn += (int) ((viewportTransform.rect.height - gridElementHeight - verticalPadding) / (gridElementHeight + offsetHeight));
+                maxElementsRow += (int) ((viewportTransform.rect.height - gridElementHeight - verticalPadding) / (gridElementHeight + offsetHeight));
                 
-                gridLayout.constraintCount = maxElementsColumn;
+                gridLayout.constraintCount = maxElementsRow;
             }
         }
     }
